@@ -84,12 +84,12 @@ namespace PELTANIX.VUE.Common.Business
 			{
 				AggregateCatalog catalog = new AggregateCatalog();
 				catalog.Catalogs.Add(new AssemblyCatalog(GetType().Assembly));
-				// An empty key loads from the shared bin folder; otherwise from bin\<key>\. A null
+				// An empty key loads from the shared bin folder; otherwise from bin/<key>/. A null
 				// key takes the else branch, since null is not equal to the empty string.
 				if (appInstanceKey == string.Empty)
 					strExternalAssemblyResolutionPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin");
 				else
-					strExternalAssemblyResolutionPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin\\" + appInstanceKey + "\\");
+					strExternalAssemblyResolutionPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bin", appInstanceKey);
 				// Without the folder, no container is built and imports stay unset, so callers
 				// must handle null hooks.
 				if (Directory.Exists(strExternalAssemblyResolutionPath))
