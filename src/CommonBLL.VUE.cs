@@ -104,13 +104,13 @@ namespace PELTANIX.VUE.Common.Business
 			//we add any additionaldata to column to AdditionalDataList
 			try
 			{
-				// Extra data is attached only when the result's direct base type is BaseEntity;
-				// deeper subclasses and other types get nothing. Any failure while copying is
+				// Extra data is attached when the result derives from BaseEntity, directly or
+				// through other classes; other types get nothing. Any failure while copying is
 				// swallowed, so the result is still returned, with some or none of the extra data
 				// attached.
 				if (returnValue.Item1 != null)
 				{
-					if (returnValue.Item1.GetType().BaseType == typeof(BaseEntity))
+					if (returnValue.Item1 is BaseEntity)
 					{
 						BaseEntity convertedInstance = returnValue.Item1 as BaseEntity;
 

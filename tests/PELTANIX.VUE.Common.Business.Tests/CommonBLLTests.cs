@@ -18,6 +18,11 @@ namespace PELTANIX.VUE.Common.Business.Tests
 			public string PRIORITY { get; set; }
 		}
 
+		/// <summary>A caller's own subclass of the user field definition.</summary>
+		public class IncidentFields : UDFieldDefinition
+		{
+		}
+
 		private readonly CommonBLL bll = new CommonBLL("Sales");
 
 		[Fact]
@@ -51,6 +56,8 @@ namespace PELTANIX.VUE.Common.Business.Tests
 
 			// The entity's own value first, then the one stored for entity 7, then the default.
 			Assert.Equal(new[] { "PRIORITY=High", "COLOR=Blue", "SIZE=M" }, udFields.AdditionalDataList.Select(data => data.Key + "=" + data.Value));
+			// A result type that derives from BaseEntity through another class gets the same fields.
+			Assert.Equal(3, bll.GetUDFieldInfo<IncidentFields, Incident>(new Incident { INCIDENTID = 7 }, "Entity", "INCIDENT", "admin", "PS", 7, 1).AdditionalDataList.Count);
 		}
 
 		/// <summary>Adds a field of application PS, category Entity, with its value for entity 7 when one is given.</summary>
