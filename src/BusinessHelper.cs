@@ -164,10 +164,9 @@ namespace PELTANIX.VUE.Common.Business
 		/// </summary>
 		/// <param name="xeEntity">XML representation of an entity for which we need list node count</param>
 		/// <returns>true if the entity has at least one list node, otherwise false</returns>
-		private static bool GetEntityListNodeCount(XElement xeEntity)
+		private static bool HasEntityListNodes(XElement xeEntity)
 		{
 			List<XElement> lstEntityListNodes = GetEntityListNodes(xeEntity);
-			// Returns true when at least one list node exists, not a count.
 			if (lstEntityListNodes == null || lstEntityListNodes.Count() <= 0)
 				return false;
 			return true;
